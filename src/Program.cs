@@ -75,6 +75,12 @@ namespace LMSJoiner
             {
                 options.AddArgument("--incognito");
             }
+            // Extra Chrome switches from the CHROME_ARGS setting, separated by ';'.
+            string chromeArgs = Environment.GetEnvironmentVariable("CHROME_ARGS");
+            if (chromeArgs != null)
+            {
+                options.AddArguments(chromeArgs.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries));
+            }
 
             int level = 0;
 
@@ -204,7 +210,7 @@ namespace LMSJoiner
                 }
             }
 
-            ChromeDriverService driverService = ChromeDriverService.CreateDefaultService(@"C:\path\to\chromedriver");
+            ChromeDriverService driverService = ChromeDriverService.CreateDefaultService(Environment.GetEnvironmentVariable("CHROMEDRIVER_PATH") ?? @"C:\path\to\chromedriver");
             IWebDriver driver = new ChromeDriver(driverService, options);
 
             // Login happens in two steps: the ID is submitted on one form, then the password on
