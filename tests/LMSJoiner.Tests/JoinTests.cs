@@ -70,16 +70,11 @@ public class JoinTests : IDisposable
         joiner.StandardInput.Write(string.Join("\n", answers) + "\n");
         joiner.StandardInput.Flush();
 
-        ProcessStartInfo Settings(ProcessStartInfo start)
-        {
-            start.Environment["CHROMEDRIVER_PATH"] = "/usr/bin";
-            start.Environment["CHROME_ARGS"] = "--no-sandbox;--host-resolver-rules=MAP *.example 127.0.0.1:" + port + ";--ignore-certificate-errors";
-            return start;
-        }
-
         Process Run(string file, string arguments, List<string> lines)
         {
-            ProcessStartInfo start = Settings(new ProcessStartInfo(file, arguments) { WorkingDirectory = folder, RedirectStandardInput = true, RedirectStandardOutput = true });
+            ProcessStartInfo start = new ProcessStartInfo(file, arguments) { WorkingDirectory = folder, RedirectStandardInput = true, RedirectStandardOutput = true };
+            start.Environment["CHROMEDRIVER_PATH"] = "/usr/bin";
+            start.Environment["CHROME_ARGS"] = "--no-sandbox;--host-resolver-rules=MAP *.example 127.0.0.1:" + port + ";--ignore-certificate-errors";
             Process process = Process.Start(start)!;
             process.OutputDataReceived += (sender, line) => { lock (lines) { if (line.Data != null) lines.Add(line.Data); } };
             process.BeginOutputReadLine();
