@@ -222,12 +222,16 @@ namespace LMSJoiner
             inputElement.SendKeys(username); // student ID
             IWebElement nextButton = driver.FindElement(By.Id("btnLoginName"));
             nextButton.Click();
-            // FindElement does not wait here. If the password field has not loaded yet after the
-            // first click, it throws.
-            IWebElement secinputElement = driver.FindElement(By.Id("Password"));
+            // The click can return before the next page has loaded, so the password field is
+            // waited for.
+            WebDriverWait loginWait = new WebDriverWait(driver, TimeSpan.FromSeconds(30));
+            IWebElement secinputElement = loginWait.Until(SeleniumExtras.WaitHelpers.ExpectedConditions.ElementIsVisible(By.Id("Password")));
             secinputElement.SendKeys(password); // Password
             IWebElement secnextButton = driver.FindElement(By.Id("btnLoginPass"));
             secnextButton.Click();
+            // Waits until the password page is replaced, so that opening the course page does not
+            // cut the login off before its answer has arrived.
+            loginWait.Until(SeleniumExtras.WaitHelpers.ExpectedConditions.StalenessOf(secinputElement));
 
             string courseURL = "";
 

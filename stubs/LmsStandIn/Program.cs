@@ -73,4 +73,6 @@ app.MapGet("/join/{id}", (string id) =>
     return Page("<script>location.href = 'meeting-app://join/" + id + "'</script>");
 }).RequireHost("meet.university.example");
 
-app.Run();
+app.Start();
+Console.WriteLine("listening on " + port);
+app.WaitForShutdown();

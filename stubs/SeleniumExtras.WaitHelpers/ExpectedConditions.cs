@@ -1,4 +1,4 @@
-// Stand-in for the DotNetSeleniumExtras.WaitHelpers package, which the NuGet registry here does not serve: only the member that LMSJoiner calls.
+// Stand-in for the DotNetSeleniumExtras.WaitHelpers package, which the NuGet registry here does not serve: only the members that LMSJoiner calls.
 using OpenQA.Selenium;
 using System;
 
@@ -19,6 +19,23 @@ namespace SeleniumExtras.WaitHelpers
                 catch (StaleElementReferenceException)
                 {
                     return null;
+                }
+            };
+        }
+
+        // Returns true once the element's page has been replaced, which makes any call on the element throw.
+        public static Func<IWebDriver, bool> StalenessOf(IWebElement element)
+        {
+            return driver =>
+            {
+                try
+                {
+                    _ = element.Enabled;
+                    return false;
+                }
+                catch (StaleElementReferenceException)
+                {
+                    return true;
                 }
             };
         }

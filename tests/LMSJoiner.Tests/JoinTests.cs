@@ -66,6 +66,8 @@ public class JoinTests : IDisposable
         int port = ((IPEndPoint)listener.LocalEndpoint).Port;
         listener.Stop();
         standIn = Run("dotnet", Root + "/stubs/LmsStandIn/bin/Debug/net10.0/LmsStandIn.dll 12345 secret " + lessonTime + " " + meeting + " " + port, standInLines);
+        // The program's first page fails to load if the stand-in isn't listening yet.
+        Assert.True(WaitFor("listening on " + port));
         joiner = Run("mono", Root + "/src/bin/Debug/net48/LMSJoiner.exe", output);
         joiner.StandardInput.Write(string.Join("\n", answers) + "\n");
         joiner.StandardInput.Flush();
