@@ -364,12 +364,11 @@ namespace LMSJoiner
                     // Moves to the link's parent and takes its first h2. Split() with no arguments
                     // splits on whitespace, so only the first word of the heading is compared.
                     string status = linkElement.FindElement(By.XPath("..//h2")).Text.Split()[0];
-                    // Joins only when both conditions hold: the clock's "HH:mm" equals the entered
-                    // time exactly and the label reads "Başladı". "09:30" matches only from
-                    // 09:30:00 to 09:30:59. With a 5 s sleep plus a refresh per pass, that gives
-                    // several polls in the minute. If the label appears only after that minute,
-                    // the loop keeps refreshing without joining.
-                    if ((DateTime.Now.ToString("HH:mm") == waitTime && status == "Başladı"))
+                    // Joins only when both conditions hold: the clock's "HH:mm" has reached the
+                    // entered time and the label reads "Başladı". Both strings are two-digit
+                    // "HH:mm", so they compare in time order as text. A program started after that
+                    // minute, or a label that appears late, still joins at the next poll.
+                    if ((string.CompareOrdinal(DateTime.Now.ToString("HH:mm"), waitTime) >= 0 && status == "Başladı"))
                     {
                         linkElement.Click();
                         Thread.Sleep(5000);

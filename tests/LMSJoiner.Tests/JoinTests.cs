@@ -31,11 +31,11 @@ public class JoinTests : IDisposable
     }
 
     [Fact]
-    public void SavedLoginStaysAfterEachInputMistakeAndOpensTheOtherMeeting()
+    public void SavedLoginStaysAfterEachInputMistakeAndOpensTheOtherMeetingThatStartedAMinuteAgo()
     {
         File.WriteAllText(Path.Combine(folder, "credentials.txt"), "12345\nsecret");
-        string now = MinuteWithTimeLeft().ToString("HH:mm");
-        Start(now, "meeting", "y", "n", "x", "5", "3", "9", "2", "9:30", now);
+        string before = MinuteWithTimeLeft().AddMinutes(-1).ToString("HH:mm");
+        Start(before, "meeting", "y", "n", "x", "5", "3", "9", "2", "9:30", before);
 
         Assert.True(WaitFor("meeting opened DD551BF8B991EE22D315CBB49661F3C7"));
         Assert.Contains("login accepted 12345", standInLines);
