@@ -34,7 +34,7 @@ public class JoinTests : IDisposable
     public void SavedLoginStaysAfterEachInputMistakeAndOpensTheOtherMeetingThatStartedAMinuteAgo()
     {
         File.WriteAllText(Path.Combine(folder, "credentials.txt"), "12345\nsecret");
-        string before = MinuteWithTimeLeft().AddMinutes(-1).ToString("HH:mm");
+        string before = DateTime.Now.AddMinutes(-1).ToString("HH:mm");
         Start(before, "meeting", "y", "n", "x", "5", "3", "9", "2", "9:30", before);
 
         Assert.True(WaitFor("meeting opened DD551BF8B991EE22D315CBB49661F3C7"));
