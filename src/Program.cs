@@ -225,13 +225,13 @@ namespace LMSJoiner
             // The click can return before the next page has loaded, so the password field is
             // waited for.
             WebDriverWait loginWait = new WebDriverWait(driver, TimeSpan.FromSeconds(30));
-            IWebElement secinputElement = loginWait.Until(SeleniumExtras.WaitHelpers.ExpectedConditions.ElementIsVisible(By.Id("Password")));
-            secinputElement.SendKeys(password); // Password
-            IWebElement secnextButton = driver.FindElement(By.Id("btnLoginPass"));
-            secnextButton.Click();
+            IWebElement passwordElement = loginWait.Until(SeleniumExtras.WaitHelpers.ExpectedConditions.ElementIsVisible(By.Id("Password")));
+            passwordElement.SendKeys(password); // Password
+            IWebElement loginButton = driver.FindElement(By.Id("btnLoginPass"));
+            loginButton.Click();
             // Waits until the password page is replaced, so that opening the course page does not
             // cut the login off before its answer has arrived.
-            loginWait.Until(SeleniumExtras.WaitHelpers.ExpectedConditions.StalenessOf(secinputElement));
+            loginWait.Until(SeleniumExtras.WaitHelpers.ExpectedConditions.StalenessOf(passwordElement));
 
             string courseURL = "";
 
