@@ -52,9 +52,9 @@ namespace LMSJoiner
             }
 
             Console.Write("Should the ID and password be remembered? (Please type 'y' for yes and 'n' for no, without quotes): ");
-            string ans = Console.ReadLine().ToLower();
+            string rememberAnswer = Console.ReadLine().ToLower();
 
-            if (ans == "y")
+            if (rememberAnswer == "y")
             {
                 saveCredentials = true;
             }
