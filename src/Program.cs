@@ -196,11 +196,10 @@ namespace LMSJoiner
                 Console.Write("Please enter the time of the course in the specified format (HH:mm): ");
                 waitTime = Console.ReadLine();
 
-                DateTime tempTime;
                 // Needs two-digit 24-hour time, so "9:30" is rejected and "09:30" or "21:05" is
                 // accepted. A null provider means the current culture. Only the string is kept,
                 // because the later check compares text, not DateTime values.
-                if (DateTime.TryParseExact(waitTime, "HH:mm", null, System.Globalization.DateTimeStyles.None, out tempTime))
+                if (DateTime.TryParseExact(waitTime, "HH:mm", null, DateTimeStyles.None, out _))
                 {
                     timeFormatValid = true;
                 }
