@@ -367,7 +367,7 @@ namespace LMSJoiner
                     // entered time and the label reads "Başladı". Both strings are two-digit
                     // "HH:mm", so they compare in time order as text. A program started after that
                     // minute, or a label that appears late, still joins at the next poll.
-                    if ((string.CompareOrdinal(DateTime.Now.ToString("HH:mm"), waitTime) >= 0 && status == "Başladı"))
+                    if (string.CompareOrdinal(DateTime.Now.ToString("HH:mm"), waitTime) >= 0 && status == "Başladı")
                     {
                         linkElement.Click();
                         Thread.Sleep(5000);
